@@ -1,0 +1,21 @@
+using CatsGotYourCam;
+using KSA;
+
+namespace BasicHullCamera;
+
+/// <summary>
+/// Collects cameras from the part tree.
+/// </summary>
+public sealed class VehicleCameraFinder
+{
+    public CameraModule[] GetCameras(PartTree partTree)
+    {
+        ArgumentNullException.ThrowIfNull(partTree);
+
+        var cameras = partTree.Modules
+            .Get<CameraModule>()
+            .ToArray();
+
+        return cameras;
+    }
+}
