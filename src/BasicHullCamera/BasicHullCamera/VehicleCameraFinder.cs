@@ -12,10 +12,8 @@ public sealed class VehicleCameraFinder
     {
         ArgumentNullException.ThrowIfNull(partTree);
 
-        var cameras = partTree.Modules
+        return partTree.Modules
             .Get<CameraModule>()
             .ToArray();
-
-        return cameras;
     }
 }
