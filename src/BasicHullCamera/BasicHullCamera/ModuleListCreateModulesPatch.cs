@@ -1,3 +1,4 @@
+using Brutal.Numerics;
 using CatsGotYourCam;
 using HarmonyLib;
 using KSA;
@@ -33,9 +34,9 @@ public static class ModuleListCreateModulesPatch
             Parent = part,
             FieldOfView = data?.FieldOfView.Degrees ?? 60.0,
             DisplayName = part.DisplayName,
-            LocalOffset = Brutal.Numerics.double3.Zero,
-            LocalForward = Brutal.Numerics.double3.UnitX,
-            LocalUp = Brutal.Numerics.double3.UnitZ
+            LocalOffset = double3.Zero,
+            LocalForward = double3.UnitX,
+            LocalUp = double3.UnitZ
         };
 
         camera.AddNewTo(part);
